@@ -18,8 +18,11 @@ namespace smc
         {
             try
             {
-                Console.SetWindowSize(101, 36);
-                Console.SetBufferSize(101, 36);
+                if (OperatingSystem.IsWindows())
+                {
+                    Console.SetWindowSize(101, 36);
+                    Console.SetBufferSize(101, 36);
+                }
 
                 Console.ForegroundColor = ConsoleColor.Green;
                 string s = "Sprocket Mesh Converter - " + version + ". By Alvenia.";
@@ -63,7 +66,7 @@ namespace smc
             }
             catch (Exception ex)
             {
-                string root = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\errorLog.txt";
+                string root = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "errorLog.txt");
                 Console.Clear();
                 Console.SetCursorPosition(0, 0);
                 Console.ForegroundColor = ConsoleColor.Red;
@@ -624,7 +627,7 @@ namespace smc
                 Console.WriteLine("");
                 Console.WriteLine("");
                 Console.WriteLine("Saved files in Documents" + truncatedStart);
-                System.Diagnostics.Process.Start(fullDir);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fullDir) { UseShellExecute = true });
             }
             else
             {
