@@ -501,7 +501,7 @@ namespace smc
             string fileName = "";
             if (rawFile[1] == "  \"version\": {")
             {
-                fileName = rawFile[5].Substring("    \"name\":".Length);
+                fileName = rawFile[5].Substring("    \"name\": \"".Length);
                 fileName = fileName.Substring(0, fileName.Length - 2);
             }
             else

@@ -17,7 +17,7 @@ namespace smc.Tests
             SmcRun run = new SmcRun();
             string vehicle = Path.Combine(run.Home, "tank.blueprint");
             File.WriteAllText(vehicle,
-                "{\n  \"version\": {\n    \"Major\": 0,\n    \"Minor\": 2\n  },\n  \"name\": \"Tank\",\n  \"blueprints\": [\n" +
+                "{\n  \"version\": {\n    \"Major\": 0,\n    \"Minor\": 2,\n    \"Patch\": 0,\n    \"name\": \"Tank\",\n    \"Build\": 1\n  },\n  \"blueprints\": [\n" +
                 "    {\n" + Compartment("      ", "Hull") + "    },\n" +
                 "    {\n" + Compartment("      ", "Turret") + "    },\n" +
                 "    {\n      \"id\": \"GMT\",\n      \"data\": \"\"\n    },\n" +
