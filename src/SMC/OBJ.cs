@@ -22,10 +22,10 @@ namespace smc
 
         public static string fileStart =
         "    \"data\": \"{\\\"version\\\":{\\\"Major\\\":0,\\\"Minor\\\":2},\\\"name\\\":\\\"Hull\\\",\\\"ID\\\":0,\\\"parentID\\\":-1,\\\"flags\\\":3,\\\"displacement\\\":6.75,\\\"armourVolume\\\":0.2924998,\\\"pos\\\":[0.0,0.0,0.0],\\\"rot\\\":[0.0,0.0,0.0],\\\"turret\\\":null,\\\"compartment\\\":{\\\"version\\\":{\\\"Major\\\":0,\\\"Minor\\\":1},\\\"points\\\":[";
-        public static string b2 = "],\\\"sharedPoints\\\":[";
-        public static string b3 = "],\\\"thicknessMap\\\":[";
-        public static string b4 = "],\\\"faceMap\\\":[";
-        public static string bEnd = "],\\\"smooth\\\":0.0}}\",";
+        public static string sharedPointsStart = "],\\\"sharedPoints\\\":[";
+        public static string thicknessMapStart = "],\\\"thicknessMap\\\":[";
+        public static string faceMapStart = "],\\\"faceMap\\\":[";
+        public static string fileEnd = "],\\\"smooth\\\":0.0}}\",";
         public static string turretStart =
         "    \"data\": \"{\\\"version\\\":{\\\"Major\\\":0,\\\"Minor\\\":2},\\\"name\\\":\\\"Turret 1\\\",\\\"ID\\\":1,\\\"parentID\\\":0,\\\"flags\\\":4,\\\"displacement\\\":1.0,\\\"armourVolume\\\":0.1,\\\"pos\\\":[0.0,1.0,0.0],\\\"rot\\\":[0.0,0.0,0.0],\\\"turret\\\":{\\\"version\\\":{\\\"Major\\\":0,\\\"Minor\\\":3},\\\"traverse\\\":{\\\"torque\\\":130.0,\\\"ratio\\\":10.0,\\\"type\\\":1,\\\"resistance\\\":0.5},\\\"radius\\\":0.5,\\\"height\\\":0.025,\\\"ringArmour\\\":0,\\\"basketVolume\\\":0.75,\\\"ring\\\":\\\"9192fd19364dc7f4d9b1cd351f9ff840\\\"},\\\"compartment\\\":{\\\"points\\\":[";
     }

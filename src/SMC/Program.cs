@@ -406,7 +406,7 @@ namespace smc
             Console.WriteLine("points done.");
 
             //sharedpoints start
-            File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.b2);//save temp into file
+            File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.sharedPointsStart);//save temp into file
             for (int i = 0; i < OBJ.sharedPoints.Count; i++)//foreach sharedpoint set
             {
                 File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.sharedPoints[i]);//save temp into file
@@ -421,12 +421,12 @@ namespace smc
                 tempThickb.Append(",1");
             }
             thicknessB += tempThickb.ToString();
-            File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.b3);//save temp into file
+            File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.thicknessMapStart);//save temp into file
             File.AppendAllText(faction + "/" + path + ".blueprint", thicknessB);
             Console.WriteLine("thicknessMap done.");
 
             //faces
-            File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.b4);//save temp into file
+            File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.faceMapStart);//save temp into file
             for (int i = 0; i < OBJ.f.Count; i++)
             {
                 File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.f[i]);
@@ -434,7 +434,7 @@ namespace smc
             Console.WriteLine("faces done.");
 
             //end
-            File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.bEnd);
+            File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.fileEnd);
             File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.suffix);
             Console.WriteLine("Saved compartment \"" + path + "\" in Documents" + faction.Replace(Environment.GetFolderPath(Environment.SpecialFolder.Personal).Replace("\\", "/"), ""));
 
