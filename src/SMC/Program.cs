@@ -111,7 +111,7 @@ namespace smc
                 string[] raw = File.ReadAllLines(file);
 
                 fErrors = 0;
-                StringBuilder f0SB = new StringBuilder();
+                StringBuilder facesSB = new StringBuilder();
                 List<string> temp = new List<string>();
 
                 Console.SetCursorPosition(0,4);
@@ -153,21 +153,21 @@ namespace smc
                                 Console.SetCursorPosition(0, 5);
                                 Console.Write(OBJ.faces.Count.ToString() + " Faces loaded. ");
 
-                                string new_f0SB = ",[" + (Math.Abs(int.Parse(ids[0])) - 1).ToString() + "," + (Math.Abs(int.Parse(ids[3])) - 1).ToString() + "," + Math.Abs(int.Parse(ids[6]) - 1).ToString() + "]";
+                                string newFace = ",[" + (Math.Abs(int.Parse(ids[0])) - 1).ToString() + "," + (Math.Abs(int.Parse(ids[3])) - 1).ToString() + "," + Math.Abs(int.Parse(ids[6]) - 1).ToString() + "]";
 
-                                if (f0SB.Length + new_f0SB.Length < f0SB.Capacity)
+                                if (facesSB.Length + newFace.Length < facesSB.Capacity)
                                 {
-                                    f0SB.Append(new_f0SB);
+                                    facesSB.Append(newFace);
                                 }
                                 else
                                 {
-                                    temp.Add(f0SB.ToString());
-                                    f0SB.Append(new_f0SB);
+                                    temp.Add(facesSB.ToString());
+                                    facesSB.Append(newFace);
                                 }
 
                                 if (i == raw.Length - 1)
                                 {
-                                    temp.Add(f0SB.ToString());
+                                    temp.Add(facesSB.ToString());
                                 }
 
                                 if (fErrors == 0)
@@ -211,11 +211,11 @@ namespace smc
                 Console.WriteLine(" ");
 
                 //generate sprocket file
-                f0SB = new StringBuilder();
+                facesSB = new StringBuilder();
                 StringBuilder vSB = new StringBuilder();
                 OBJ.vertices.Clear();
 
-                string f1 = (OBJ.faces.Count() * 3).ToString();//face count, aka verticecount in list
+                string vertexTotal = (OBJ.faces.Count() * 3).ToString();//face count, aka verticecount in list
 
                 for (int i = 0; i < OBJ.faces.Count; i++)//for every face
                 {
@@ -241,27 +241,27 @@ namespace smc
                     OBJ.vertices.Add(new vertex(OBJ.faces[i].c.x, OBJ.faces[i].c.y, OBJ.faces[i].c.z));
                     OBJ.vertices.Add(new vertex(OBJ.faces[i].b.x, OBJ.faces[i].b.y, OBJ.faces[i].b.z));
 
-                    string new_f0SB = ",[" + Math.Abs(i * 3).ToString() + "," + (Math.Abs(i * 3) + 1).ToString() + "," + (Math.Abs(i * 3) + 2).ToString() + "]";
+                    string newFace = ",[" + Math.Abs(i * 3).ToString() + "," + (Math.Abs(i * 3) + 1).ToString() + "," + (Math.Abs(i * 3) + 2).ToString() + "]";
 
-                    if (f0SB.Length + new_f0SB.Length < int.MaxValue)
+                    if (facesSB.Length + newFace.Length < int.MaxValue)
                     {
-                        f0SB.Append(new_f0SB);
+                        facesSB.Append(newFace);
                     }
                     else
                     {
-                        OBJ.f.Add(f0SB.ToString());
-                        f0SB.Clear();
-                        f0SB.Append(new_f0SB);
+                        OBJ.f.Add(facesSB.ToString());
+                        facesSB.Clear();
+                        facesSB.Append(newFace);
                     }
 
                     if (i == OBJ.faces.Count - 1)
                     {
-                        OBJ.f.Add(f0SB.ToString());
+                        OBJ.f.Add(facesSB.ToString());
                         OBJ.v.Add(vSB.ToString().Replace(",", ".").Replace("/", ","));
                     }
 
                     Console.CursorLeft = 0;
-                    Console.Write("Vertices: " + OBJ.vertices.Count.ToString() + " / " + f1);
+                    Console.Write("Vertices: " + OBJ.vertices.Count.ToString() + " / " + vertexTotal);
                 }
                 OBJ.f[0] = OBJ.f[0].Substring(1);
 
@@ -269,7 +269,7 @@ namespace smc
 
                 Console.WriteLine("");
 
-                StringBuilder sp1SB = new StringBuilder();
+                StringBuilder sharedPointsSB = new StringBuilder();
                 SPcount = 0;
                 for (int i = 0; i < OBJ.vertices.Count - 1; i++)//for every vertex
                 {
@@ -303,18 +303,18 @@ namespace smc
                             sharedSB.Append(string.Format(",[{0},{1}]", i, i));
                         }
 
-                        string new_sp1SB = sharedSB.ToString();
+                        string newSharedPoints = sharedSB.ToString();
                         SPcount++;
 
-                        if (sharedSB.Length + new_sp1SB.Length < int.MaxValue)
+                        if (sharedSB.Length + newSharedPoints.Length < int.MaxValue)
                         {
-                            sp1SB.Append(new_sp1SB);
+                            sharedPointsSB.Append(newSharedPoints);
                         }
                         else
                         {
-                            OBJ.sharedPoints.Add(sp1SB.ToString());
-                            sp1SB.Clear();
-                            sp1SB.Append(new_sp1SB);
+                            OBJ.sharedPoints.Add(sharedPointsSB.ToString());
+                            sharedPointsSB.Clear();
+                            sharedPointsSB.Append(newSharedPoints);
                         }
 
                         Console.CursorLeft = 0;
@@ -322,7 +322,7 @@ namespace smc
                     }
                     if (i == OBJ.vertices.Count - 2)
                     {
-                        OBJ.sharedPoints.Add(sp1SB.ToString());
+                        OBJ.sharedPoints.Add(sharedPointsSB.ToString());
                     }
                 }
                 OBJ.sharedPoints[0] = OBJ.sharedPoints[0].Substring(1);
@@ -414,15 +414,15 @@ namespace smc
             Console.WriteLine("sharedPoints done.");
 
             //thicknessMapping
-            StringBuilder tempThickb = new StringBuilder();
-            string thicknessB = "1";
+            StringBuilder thicknessSB = new StringBuilder();
+            string thicknessMap = "1";
             for (int i = 0; i < OBJ.vertices.Count; i++)
             {
-                tempThickb.Append(",1");
+                thicknessSB.Append(",1");
             }
-            thicknessB += tempThickb.ToString();
+            thicknessMap += thicknessSB.ToString();
             File.AppendAllText(faction + "/" + path + ".blueprint", OBJ.thicknessMapStart);//save temp into file
-            File.AppendAllText(faction + "/" + path + ".blueprint", thicknessB);
+            File.AppendAllText(faction + "/" + path + ".blueprint", thicknessMap);
             Console.WriteLine("thicknessMap done.");
 
             //faces
