@@ -66,7 +66,7 @@ namespace smc
             }
             catch (Exception ex)
             {
-                string root = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "errorLog.txt");
+                string errorLog = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "errorLog.txt");
                 Console.Clear();
                 Console.SetCursorPosition(0, 0);
                 Console.ForegroundColor = ConsoleColor.Red;
@@ -83,19 +83,19 @@ namespace smc
                     Console.WriteLine("Your model has loose points >:(");
                 }
                 
-                File.WriteAllText(root, "");
-                File.AppendAllText(root, ex.ToString());
-                File.AppendAllText(root, Environment.NewLine + string.Format("vertex[] vertices.count: {0}", OBJ.vertices.Count));
-                File.AppendAllText(root, Environment.NewLine + string.Format("face[] faces.count: {0}", OBJ.faces.Count));
-                File.AppendAllText(root, Environment.NewLine + string.Format("string[] f.count: {0}", OBJ.f.Count));
+                File.WriteAllText(errorLog, "");
+                File.AppendAllText(errorLog, ex.ToString());
+                File.AppendAllText(errorLog, Environment.NewLine + string.Format("vertex[] vertices.count: {0}", OBJ.vertices.Count));
+                File.AppendAllText(errorLog, Environment.NewLine + string.Format("face[] faces.count: {0}", OBJ.faces.Count));
+                File.AppendAllText(errorLog, Environment.NewLine + string.Format("string[] f.count: {0}", OBJ.f.Count));
                 for (int i = 0; i < OBJ.f.Count; i++)
                 {
-                    File.AppendAllText(root, Environment.NewLine + string.Format("    string[] f[i].length: {0}", OBJ.f[i].Length));
+                    File.AppendAllText(errorLog, Environment.NewLine + string.Format("    string[] f[i].length: {0}", OBJ.f[i].Length));
                 }
-                File.AppendAllText(root, Environment.NewLine + string.Format("string[] v.length: {0}", OBJ.v.Count));
+                File.AppendAllText(errorLog, Environment.NewLine + string.Format("string[] v.length: {0}", OBJ.v.Count));
                 for (int i = 0; i < OBJ.v.Count; i++)
                 {
-                    File.AppendAllText(root, Environment.NewLine + string.Format("    string[] v[i].length: {0}", OBJ.v[i].Length));
+                    File.AppendAllText(errorLog, Environment.NewLine + string.Format("    string[] v[i].length: {0}", OBJ.v[i].Length));
                 }
             }
             Console.WriteLine("");
