@@ -569,8 +569,7 @@ namespace smc
                             {
                                 tempFacesSB.Append(Environment.NewLine + "f ");
                             }
-                            string s = (Convert.ToInt32(arr[k]) + 1).ToString();
-                            tempFacesSB.Append(s + " ");
+                            tempFacesSB.Append((Convert.ToInt32(arr[k]) + 1).ToString() + " ");
                         }
                         
                         Console.SetCursorPosition(0, 5);
